@@ -1,0 +1,9 @@
+namespace DmDotNetCS
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class DMModelTree
+    {
+    }
+}
