@@ -23,6 +23,16 @@ namespace LanriLin.DMDotNet
             m_ipr = new DMInterpreter(dmi.getSchemaContext());
         }
 
+        public DmDataType evaluate(string expression, EvalContext ctx)
+        {
+            return m_ipr.evaluate(expression, ctx, m_DMInstance.getNode);
+        }
+
+        public DmDataType containerFromParamList(string expression, EvalContext ctx)
+        {
+            return m_ipr.containerFromParamList(expression, ctx, m_DMInstance.getNode);
+        }
+
         void dtor()
         {
             DestructorCleanup();
