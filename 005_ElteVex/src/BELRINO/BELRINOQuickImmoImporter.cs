@@ -33,7 +33,7 @@ namespace ElteVex.BELRINO
         /// and arearent restart.
         /// </summary>
         private int lastbuilding = 0;
-        private int floorint = 0;           // Nummer des Stockwerks
+        private int floorint = -1;          // Nummer des Stockwerks
         private int laufNr = 0;             // Laufende Nummer für jede Wohnung innerhalb des Gebaeudes
         private int laufNrUml = 0;          // Laufende Nummer für jede Umlagenzahlung
         private int sonstlfNr = 0;          // Laufende Nummer für die Nebenkosten != Heizkosten
@@ -88,7 +88,7 @@ namespace ElteVex.BELRINO
             Int32 region = 1; // Region Inland
             _dmApi.SetNodeValue(String.Format("{0}.RegionInd", currentImportNode), new DmDataType((long)region));
             // The build year goes through a string conversion into an integer node.
-            _dmApi.SetNodeValue(String.Format("{0}.AfA.JahrFertig", currentImportNode), DmDataType.convert(qiBuildingInfo.BuildYear.ToString(), DmDataType.Types.DF_Int));
+            _dmApi.SetNodeValue(String.Format("{0}.AfA.JahrFertig", currentImportNode), DmDataType.convert(qiBuildingInfo.BuildYear.ToString(), DmDataType.Types.INT));
             
 
             SetRunningCost(currentImportNode, qiBuildingInfo.Id);
@@ -121,9 +121,9 @@ namespace ElteVex.BELRINO
                 stock++;
             }
 
-            // Takes only the last character of the node path as the building index. For example,
-            // ".EinkVV.3" gives 3, while index 12 would give 2.
-            lfdNr = Convert.ToInt32(buildingNode.Substring(buildingNode.Length - 1));
+            // Takes the last segment of the node path as the building index. For example,
+            // ".EinkVV.3" gives 3 and ".EinkVV.12" gives 12.
+            lfdNr = Convert.ToInt32(buildingNode.Substring(buildingNode.LastIndexOf('.') + 1));
 
             if (lfdNr != lastbuilding)
             {
@@ -213,11 +213,11 @@ namespace ElteVex.BELRINO
                     {
                         _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
                     }
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
 
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", additionalCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", additionalCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", additionalCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", additionalCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
                 if ((qiFlatInfo.HeatingCost == 0) && (qiFlatInfo.AdditionalCost != 0))
                 {
@@ -225,11 +225,11 @@ namespace ElteVex.BELRINO
                     {
                         _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
                     }
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
 
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", additionalCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", additionalCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", additionalCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", additionalCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
 
                 if ((qiFlatInfo.HeatingCost != 0) && (qiFlatInfo.AdditionalCost == 0))
@@ -238,8 +238,8 @@ namespace ElteVex.BELRINO
                     {
                         _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
                     }
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
 
             }
@@ -254,8 +254,8 @@ namespace ElteVex.BELRINO
                     laufNrUml = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
 
                     String xpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", hausTypProperAppendix, laufNrUml);
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", xpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", xpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", xpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", xpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
 
                 if (qiFlatInfo.AdditionalCost != 0)
@@ -263,8 +263,8 @@ namespace ElteVex.BELRINO
                     sonstlfNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
 
                     String xpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", hausTypProperAppendix, sonstlfNr);
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", xpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.DF_Money));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", xpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.DF_String));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", xpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", xpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
                 }
 
             }
@@ -283,26 +283,26 @@ namespace ElteVex.BELRINO
                 areacum += qiFlatInfo.Area;
             }
 
-            _dmApi.SetNodeValue(String.Format("{0}.Wohnflaeche", hausTypProperAppendix), DmDataType.convert(areacum.ToString(), DmDataType.Types.DF_Double));
+            _dmApi.SetNodeValue(String.Format("{0}.Wohnflaeche", hausTypProperAppendix), DmDataType.convert(areacum.ToString(), DmDataType.Types.DOUBLE));
 
 
             //Anzahl Flaechelement Wohnungen:
             _dmApi.SetNodeValue(String.Format("{0}.Anzahl", hausTypProperAppendix), new DmDataType((long)stock));
             if (qiFlatInfo.RentCost != 0)
             {
-                _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", flatContentNode), DmDataType.convert(qiFlatInfo.RentCost.ToString(), DmDataType.Types.DF_Money));
-                _dmApi.SetNodeValue(String.Format("{0}.Bezeich", flatContentNode), DmDataType.convert("Zahlung Miete", DmDataType.Types.DF_String));
+                _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", flatContentNode), DmDataType.convert(qiFlatInfo.RentCost.ToString(), DmDataType.Types.CURRENCY));
+                _dmApi.SetNodeValue(String.Format("{0}.Bezeich", flatContentNode), DmDataType.convert("Zahlung Miete", DmDataType.Types.STRING));
             }
             if (qiFlatInfo.ParkingCost != 0)
             {
                 // Parking cost is stored once per building, so the last flat with a non-zero value
                 // wins.
-                _dmApi.SetNodeValue(String.Format("{0}.Miet.WMiet.Garage", buildingNode), DmDataType.convert(qiFlatInfo.ParkingCost.ToString(), DmDataType.Types.DF_Money));
+                _dmApi.SetNodeValue(String.Format("{0}.Miet.WMiet.Garage", buildingNode), DmDataType.convert(qiFlatInfo.ParkingCost.ToString(), DmDataType.Types.CURRENCY));
             }
             // This area sum runs across all floors of the building and resets only when the
             // building changes.
             arearent += qiFlatInfo.Area;
-            _dmApi.SetNodeValue(String.Format("{0}.FA.VollVerm", buildingNode), DmDataType.convert(arearent.ToString(), DmDataType.Types.DF_Double));
+            _dmApi.SetNodeValue(String.Format("{0}.FA.VollVerm", buildingNode), DmDataType.convert(arearent.ToString(), DmDataType.Types.DOUBLE));
 
             return "";
         }
@@ -319,7 +319,7 @@ namespace ElteVex.BELRINO
             {
                 String dmNodePath = String.Format("{0}.{1}", _rootNode, lfdNr);
                 DmDataType metaData = _dmApi.GetMetaData(dmNodePath, Resources.MetaDataQuickImmoId);
-                if (metaData != null && metaData.getType() == DmDataType.Types.DF_String && metaData.getString() == buildingID)
+                if (metaData != null && metaData.getType() == DmDataType.Types.STRING && metaData.getString() == buildingID)
                 {
                     return true;
                 }
@@ -338,7 +338,7 @@ namespace ElteVex.BELRINO
             {
                 String dmNodePath = String.Format("{0}.{1}", _rootNode, lfdNr);
                 DmDataType metaData = _dmApi.GetMetaData(dmNodePath, Resources.MetaDataQuickImmoId);
-                if (metaData != null && metaData.getType() == DmDataType.Types.DF_String && metaData.getString() == buildingID)
+                if (metaData != null && metaData.getType() == DmDataType.Types.STRING && metaData.getString() == buildingID)
                 {
                     return lfdNr;
                 }
@@ -428,8 +428,8 @@ namespace ElteVex.BELRINO
             {
                 foreach (BuildingServiceInfo buildingService in buildingServices)
                 {
-                    DmDataType serviceText = DmDataType.convert(buildingService.Name, DmDataType.Types.DF_String);
-                    DmDataType serviceValue = DmDataType.convert(buildingService.Price.ToString(), DmDataType.Types.DF_Money);
+                    DmDataType serviceText = DmDataType.convert(buildingService.Name, DmDataType.Types.STRING);
+                    DmDataType serviceValue = DmDataType.convert(buildingService.Price.ToString(), DmDataType.Types.CURRENCY);
 
                     if (buildingService.Type == 1 || buildingService.Type == 2) //--> Gas, Elektro, Heizöl
                     {

@@ -40,7 +40,7 @@ namespace ElteVex.BELRINO
 
         private void InitDM()
         {
-            _dmApi = new DMApi(BaseDir, SchemaType.TAX2008);
+            _dmApi = new DMApi(BaseDir, SchemaType.ESt);
         }
 
         private void InitBaseDir()
@@ -66,12 +66,12 @@ namespace ElteVex.BELRINO
 
         private void SaveTaxCase(String targetTaxCaseFile)
         {
-            _dmApi.SaveTaxFile(targetTaxCaseFile,SchemaType.TAX2008);
+            _dmApi.SaveTaxFile(targetTaxCaseFile,SchemaType.ESt);
         }
 
         private void LoadTaxcase(string targetTaxCaseFile)
         {
-            _dmApi.LoadTaxFile(targetTaxCaseFile,SchemaType.TAX2008);
+            _dmApi.LoadTaxFile(targetTaxCaseFile,SchemaType.ESt);
         }
     }
 }
