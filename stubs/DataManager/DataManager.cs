@@ -104,14 +104,12 @@ public class Node
 public class DataManager
 {
     internal readonly DMSchemaContext SchemaContext;
-    internal readonly DMIVariable GlobalVars;
     internal Node Root;
     internal int LastHandle;
 
-    internal DataManager(DMSchemaContext schemaContext, DMIVariable globalVars)
+    internal DataManager(DMSchemaContext schemaContext)
     {
         SchemaContext = schemaContext;
-        GlobalVars = globalVars;
         Root = new Node("", ++LastHandle) { Clean = true };
     }
 
@@ -173,11 +171,8 @@ class NodeRecord
 /// </summary>
 public class DMInterpreter : IDisposable
 {
-    readonly DMSchemaContext m_schemaContext;
-
     public DMInterpreter(DMSchemaContext schemaContext)
     {
-        m_schemaContext = schemaContext;
     }
 
     public DmDataType evaluate(string expression, EvalContext ctx, Func<string, Node> getNode)
@@ -258,7 +253,7 @@ public class DataManagerAPI
         {
             throw new InvalidOperationException("Es ist kein Schema geladen");
         }
-        return new DataManager(sharedData.SchemaContext, globalVars);
+        return new DataManager(sharedData.SchemaContext);
     }
 
     public void deleteDataManager(DataManager dm)
