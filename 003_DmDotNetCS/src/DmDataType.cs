@@ -349,12 +349,11 @@ namespace DmDotNetCS
                 case Types.STRING:
                     return new DmDataType(val);
                 case Types.INT:
-                    // Parsed as 32-bit, so text beyond Int32 range, e.g. "3000000000", fails even
-                    // though INT stores an Int64.
-                    Int32 intVal;
-                    bool res = Int32.TryParse(val, out intVal);
+                    // Parsed as 64-bit, as INT stores an Int64, so "3000000000" converts too.
+                    Int64 intVal;
+                    bool res = Int64.TryParse(val, out intVal);
                     if (res)
-                        return new DmDataType((Int64)intVal);
+                        return new DmDataType(intVal);
                     break;
                 case Types.DATE:
                     DateTime tmpDate = new DateTime();
@@ -544,9 +543,6 @@ namespace DmDotNetCS
         #endregion ToString
 
         #region Equals und Getters
-        /// <summary>
-        /// GetHashCode is not overridden, so equal values may hash differently in dictionaries.
-        /// </summary>
         public override bool Equals(object obj)
         {
             if (obj == null)
@@ -562,6 +558,19 @@ namespace DmDotNetCS
             }
 
             return this.equals(other);
+        }
+
+        /// <summary>
+        /// Values that equals finds equal hash alike: STRING as the current culture compares it,
+        /// the other types by their text.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            if (m_type == Types.STRING)
+            {
+                return m_stringVal == null ? 0 : System.Globalization.CultureInfo.CurrentCulture.CompareInfo.GetHashCode(m_stringVal, System.Globalization.CompareOptions.None);
+            }
+            return (ToString() ?? "").GetHashCode();
         }
 
         public bool equals(DmDataType other)
@@ -585,7 +594,7 @@ namespace DmDotNetCS
                 case Types.CHAR:
                     return (m_stringVal == other.m_stringVal);
                 case Types.STRING:
-                    return (0 == m_stringVal.CompareTo(other.m_stringVal));
+                    return (0 == string.Compare(m_stringVal, other.m_stringVal));
                 case Types.DATE:
                     return (m_dateTime == other.m_dateTime);
                 case Types.CONTAINER:

@@ -16,9 +16,9 @@ namespace DmDotNetCS
         public string ID { get { return m_ID; } }
 
         /// <summary>
-        /// Without override this hides object.GetHashCode, so hashed collections do not use it.
+        /// Hashes the ID alone, as Equals compares it, so hashed collections find equal items.
         /// </summary>
-        public virtual int GetHashCode()
+        public override int GetHashCode()
         {
             return ID.GetHashCode();
         }

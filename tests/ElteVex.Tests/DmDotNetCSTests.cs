@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -35,7 +36,7 @@ namespace ElteVex.Tests
             Assert.Equal(new DateTime(2021, 3, 5), DmDataType.convert("05.03.2021", T.DATE).getDate());
             Assert.Equal(new DmDataType(1.5), DmDataType.convert("1,5", T.CURRENCY));
             Assert.Equal(new DmDataType(1.5, false), DmDataType.convert("1,5", T.DOUBLE));
-            foreach (var failed in new[] { DmDataType.convert("", T.CHAR), DmDataType.convert("3000000000", T.INT),
+            foreach (var failed in new[] { DmDataType.convert("", T.CHAR), DmDataType.convert("99999999999999999999", T.INT),
                 DmDataType.convert("abc", T.DOUBLE), DmDataType.convert("kein Datum", T.DATE), DmDataType.convert("True", T.BOOL) })
             {
                 Assert.Equal(T.INVALID, failed.getType());
@@ -174,6 +175,7 @@ namespace ElteVex.Tests
             Assert.Equal(new DropDownListItemProperty("1", "eins"), new DropDownListItemProperty("1", "one"));
             Assert.NotEqual(new DropDownListItemProperty("1", "eins"), new DropDownListItemProperty("2", "eins"));
             Assert.False(new DropDownListItemProperty("1", "eins").Equals("1"));
+            Assert.Single(new HashSet<DropDownListItemProperty> { new DropDownListItemProperty("1", "eins"), new DropDownListItemProperty("1", "one") });
 
             var data = new TdbNodeData();
             foreach (var p in typeof(TdbNodeData).GetProperties())
