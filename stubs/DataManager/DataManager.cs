@@ -80,7 +80,7 @@ public class Node
         m_handle = handle;
     }
 
-    public int ToInt32()
+    public long ToInt64()
     {
         return m_handle;
     }

@@ -15,7 +15,8 @@ namespace msclr
             internal readonly System.Collections.Generic.LinkedList<object> _clean_up_list = new System.Collections.Generic.LinkedList<object>();
 
             /// <summary>
-            /// The list is not cleared, so disposing twice disposes every entry again.
+            /// The list is not cleared, so disposing twice disposes every entry again; each entry
+            /// frees its memory only once.
             /// </summary>
             private void CleanUp()
             {
@@ -69,6 +70,8 @@ namespace msclr
                 {
                     HashMapHelpers.FreeNativeBuffer((void*)_ptr);
                 }
+                // Reset, so a second Dispose hands on null and frees nothing again.
+                _ptr = null;
             }
         }
 
@@ -90,12 +93,13 @@ namespace msclr
             }
 
             /// <summary>
-            /// The pointer is not reset after freeing, so a second call frees the same block again.
+            /// The pointer is reset after freeing, so a second call frees nothing.
             /// </summary>
             private void FreeString()
             {
                 if (_ip != System.IntPtr.Zero)
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(_ip);
+                _ip = System.IntPtr.Zero;
             }
 
             public void Dispose()

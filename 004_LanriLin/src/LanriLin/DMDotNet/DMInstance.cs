@@ -81,8 +81,7 @@ namespace LanriLin.DMDotNet
 	        {
 		        return 0;
 	        }
-	        // The handle is narrowed to 32 bits before widening back to long.
-	        nodeHandle = n.ToInt32();
+	        nodeHandle = n.ToInt64();
             return nodeHandle;
         }
         /// <summary>

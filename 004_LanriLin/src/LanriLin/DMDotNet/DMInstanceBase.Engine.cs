@@ -69,7 +69,7 @@ namespace LanriLin.DMDotNet
         public DmDataType GetNodeValue(string nodeName, out long nodeHandle, out NodeTypes nodeType)
         {
             Node n = getNode(nodeName);
-            nodeHandle = n == null ? 0 : n.ToInt32();
+            nodeHandle = n == null ? 0 : n.ToInt64();
             DmDataType val = n == null ? null : DataManagerAPI.Instance().getNodeValue(n);
             // The engine's value types share their numbers with NodeTypes.
             nodeType = val == null ? NodeTypes.None : (NodeTypes)val.getType();
@@ -83,7 +83,7 @@ namespace LanriLin.DMDotNet
         public bool SetNodeValue(string nodeName, DmDataType val, out long nodeHandle)
         {
             Node n = Call(() => DataManagerAPI.Instance().setNodeValue(m_pDM, nodeName, val), null);
-            nodeHandle = n == null ? 0 : n.ToInt32();
+            nodeHandle = n == null ? 0 : n.ToInt64();
             return n != null;
         }
 
@@ -98,7 +98,7 @@ namespace LanriLin.DMDotNet
         public bool SetMetaData(string nodeName, string metaName, DmDataType val, out long nodeHandle)
         {
             Node n = Call(() => DataManagerAPI.Instance().setMetaData(m_pDM, nodeName, metaName, val), null);
-            nodeHandle = n == null ? 0 : n.ToInt32();
+            nodeHandle = n == null ? 0 : n.ToInt64();
             return n != null;
         }
 
