@@ -68,11 +68,15 @@ namespace DmDotNETAccess
         }
 
         /// <summary>
-        /// Replaces the factory without disposing a previous one; the result of initSchema is kept
-        /// in isInit and returned, so false means the schema did not load.
+        /// Disposes a previous factory and replaces it; the result of initSchema is kept in isInit
+        /// and returned, so false means the schema did not load.
         /// </summary>
         public bool Init(SchemaType schemaType)
         {
+            if (_factory != null)
+            {
+                _factory.Dispose();
+            }
             _factory = new DMSessionFactory();
             return this.isInit = _factory.initSchema(BaseDir, GetSchemaFilename(schemaType), GetHelpFolderName());
         }
@@ -101,8 +105,9 @@ namespace DmDotNETAccess
                 case SchemaType.Custom:
                     // A Custom schema needs CustomSchemaFileName set before Init, otherwise this
                     // throws; the SchemaType-taking constructor cannot be used for Custom because
-                    // it initialises before the name can be assigned.
-                    if (System.IO.File.Exists(this.CustomSchemaFileName))
+                    // it initialises before the name can be assigned. A relative name is checked
+                    // under the data folder, where it is loaded from.
+                    if (this.CustomSchemaFileName != null && System.IO.File.Exists(System.IO.Path.Combine(dataDir, this.CustomSchemaFileName)))
                     {
                         ret = this.CustomSchemaFileName;
                     }

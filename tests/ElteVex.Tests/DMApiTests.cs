@@ -55,6 +55,9 @@ namespace ElteVex.Tests
 
             api.CustomSchemaFileName = WriteFile("eigen.schema", "Jahr=2024\n");
             Assert.True(api.Init(SchemaType.Custom));
+            // A relative name is found in the data folder, as it is loaded from there.
+            api.CustomSchemaFileName = "GewSt.schema";
+            Assert.True(api.Init(SchemaType.Custom));
             api.CustomSchemaFileName = WriteFile("kaputt.schema", "Jahr=zwanzig\n");
             Assert.False(api.Init(SchemaType.Custom));
             api.CustomSchemaFileName = Path.Combine(_dir, "fehlt.schema");
