@@ -89,7 +89,7 @@ namespace ElteVex.Tests
 
             Assert.True(window.IsQuickImmoInstalled);
             Assert.Equal(new[] { "<alle Objekte>", "Mehrfamilienhaus Lindenstraße", "Zweifamilienhaus Am Hang" }, combo.Items.Cast<object>().Select(o => o.ToString()));
-            Assert.Equal(6, rows().Count());
+            Assert.Equal(7, rows().Count());
             Assert.Equal("Wohnung 1|Mehrfamilienhaus Lindenstraße|Anna Schmidt seit 01.03.2019|72,5", rows().First());
 
             combo.SelectedIndex = 2;
@@ -119,7 +119,8 @@ namespace ElteVex.Tests
             Assert.Equal(2, api.GetNodeChildrenCount(Root));
             string g1 = Root + ".1", g2 = Root + ".2";
             Assert.Equal("G2", api.GetMetaData(g2, "QuickImmoId").getString());
-            Assert.Equal(new[] { "Lindenstraße 12", "10115", "Berlin", "1", "1965", "6", "239,8", "50,00" },
+            // Parking rent summed over the flats, 50 of W1 and 40 of W7.
+            Assert.Equal(new[] { "Lindenstraße 12", "10115", "Berlin", "1", "1965", "6", "289,8", "90,00" },
                 new[] { "Strasse", "PLZ", "Ort", "RegionInd", "AfA.JahrFertig", "HausTypInd", "FA.VollVerm", "Miet.WMiet.Garage" }.Select(n => Value(api, g1 + "." + n)));
             // Running costs summed by account group, e.g. 4040 into ZSumme 3, 4080 into 1, 4520 into 6.
             Assert.Equal(new[] { "400,50", "250,00", "180,00", "500,00", "0,00", "75,00", "True" },
@@ -128,10 +129,11 @@ namespace ElteVex.Tests
             Assert.Equal(new[] { "95,00", "130,25", "3", "175,0" },
                 new[] { "NK.ZSumme.8.Betrag", "NK.ZSumme.10.Betrag", "HausTypInd", "FA.VollVerm" }.Select(n => Value(api, g2 + "." + n)));
 
-            // Flat groups by floor: ground floor 1, first floor 2, second floor 3, others 5.
+            // Flat groups by floor: ground floor 1, first floor 2, second floor 3, others 5. W1 and W7
+            // share the ground floor, each with its own rent.
             string eg = g1 + ".Miet.Wohnungen.1";
-            Assert.Equal(new[] { "72,5", "1", "1300,00", "Zahlung Miete", "80,00", "Zahlung Heizkosten", "120,00", "Zahlung Nebenkosten" },
-                new[] { "Wohnflaeche", "Anzahl", "MietEinWohn.MietEinWohn.1.EinzelBetrag", "MietEinWohn.MietEinWohn.1.Bezeich",
+            Assert.Equal(new[] { "122,5", "2", "1300,00", "Zahlung Miete", "500,00", "80,00", "Zahlung Heizkosten", "120,00", "Zahlung Nebenkosten" },
+                new[] { "Wohnflaeche", "Anzahl", "MietEinWohn.MietEinWohn.1.EinzelBetrag", "MietEinWohn.MietEinWohn.1.Bezeich", "MietEinWohn.MietEinWohn.2.EinzelBetrag",
                     "MietEinWohn.Umlagen.1.EinzelBetrag", "MietEinWohn.Umlagen.1.Bezeich", "MietEinWohn.Umlagen.2.EinzelBetrag", "MietEinWohn.Umlagen.2.Bezeich" }
                 .Select(n => Value(api, eg + "." + n)));
             Assert.Equal(new[] { "1220,00", "550,00", "400,00", "800,00" },
@@ -142,6 +144,12 @@ namespace ElteVex.Tests
             Assert.Equal(new[] { "Gas und Elektro 250,00", "Heizöl 95,00", "Schornsteinfeger 180,00", "Wartung 120,00" },
                 new[] { "TABsozialversBeschaeft.1", "TABsozialversBeschaeft.2", "TABDienstleistung.1", "TABHandwerker.1" }
                 .Select(n => Value(api, services + n + ".Text") + " " + Value(api, services + n + ".Betrag")));
+
+            // The floor count and area start anew in the next building, even on the same floor.
+            api.CreateNewTaxCase();
+            api.SaveTaxFile(_caseFile);
+            new BELRINOQuickImmoManager(2025).StartImport(_caseFile, Flats("G1", "G2").Where(f => f.Id == "W7" || f.Id == "W5").ToList());
+            Assert.Equal(new[] { "1", "95,0" }, new[] { "Anzahl", "Wohnflaeche" }.Select(n => Value(LoadCase(), g2 + ".Miet.Wohnungen.1." + n)));
         }
 
         [Fact]
@@ -170,12 +178,16 @@ namespace ElteVex.Tests
             }
             api = LoadCase();
             Assert.Equal(11, api.GetNodeChildrenCount(Root));
-            Assert.Equal(1, api.GetNodeChildrenCount(Root + ".1.Miet.Wohnungen.1.MietEinWohn.MietEinWohn"));
+            Assert.Equal(2, api.GetNodeChildrenCount(Root + ".1.Miet.Wohnungen.1.MietEinWohn.MietEinWohn"));
             Assert.Equal(2, api.GetNodeChildrenCount(Root + ".1.Miet.Wohnungen.1.MietEinWohn.Umlagen"));
-            Assert.Equal(239.75, api.GetNodeValue(Root + ".1.FA.VollVerm").getDouble());
-            // Building 11 counts its own flats, apart from building 1.
+            Assert.Equal(289.75, api.GetNodeValue(Root + ".1.FA.VollVerm").getDouble());
+            // Building 11 counts its own flats, apart from building 1, and is not written as one
+            // written over: one charge entry for W5's charges.
             Assert.Equal("G2", api.GetMetaData(Root + ".11", "QuickImmoId").getString());
             Assert.Equal(new[] { "3", "175,0" }, new[] { ".11.HausTypInd", ".11.FA.VollVerm" }.Select(n => Value(api, Root + n)));
+            Assert.Equal(1, api.GetNodeChildrenCount(Root + ".11.Miet.Wohnungen.1.MietEinWohn.Umlagen"));
+            // The services of building 1 are not added twice: its gas and electricity, then G2's oil.
+            Assert.Equal(2, api.GetNodeChildrenCount("/.WeitereAng.HaHiNebenkosten.TABsozialversBeschaeft"));
         }
     }
 }

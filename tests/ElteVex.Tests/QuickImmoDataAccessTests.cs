@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using DalraTo;
 using DalraTo.DalraToImpl;
 using DalraTo.DataObjects;
@@ -22,6 +23,7 @@ namespace ElteVex.Tests
         public void EachLayoutAnswersEveryCall(string key, Type layout)
         {
             QuickImmoInstallation.Register(key);
+            var answerer = new DialogAnswerer(DialogResult.OK);
             IQuickImmoDataAccess dal = QuickImmoDataAccessFactory.CreateQuickImmoDataAccess();
             Assert.IsType(layout, dal);
             Assert.True(dal.Init(2025));
@@ -30,7 +32,7 @@ namespace ElteVex.Tests
                 dal.GetBuildingsNames().Select(b => b.Id + " " + b.Name));
             Assert.Equal(new[] { "W5 Erdgeschosswohnung: Familie Yilmaz seit 01.05.2015", "W6 Obergeschosswohnung: Peter Lang seit 01.01.2024" },
                 dal.GetFlatsNames("G2").Select(f => f.Id + " " + f.Name + ": " + f.Description));
-            Assert.Equal(4, dal.GetFlatsNames("G1").Count);
+            Assert.Equal(5, dal.GetFlatsNames("G1").Count);
 
             BuildingInfo building = dal.GetBuildingInformation("G1");
             Assert.Equal(new object[] { "G1", "Lindenstraße 12", "10115", "Berlin", 1965 },
@@ -54,9 +56,12 @@ namespace ElteVex.Tests
                 dal.GetBuildingServices("G1").Select(s => string.Join(" ", s.Id, s.Type, s.Price, s.Name)));
             Assert.Equal("Heizöl", dal.GetBuildingServices("G2").Single().Name);
 
+            // G1's booking on an account that is none of its allocation accounts counts nowhere.
             Assert.Equal(400.5, dal.GetRunningCost("G1", "4040"));
             Assert.Equal(210, dal.GetRunningCost("G2", "4040"));
             Assert.Equal(0, dal.GetRunningCost("G1", "4060"));
+            Assert.Empty(answerer.Seen);
+            answerer.Dispose();
         }
     }
 }

@@ -38,16 +38,18 @@ namespace DalraTo.DalraToImpl
 
         /// <summary>
         /// Stores the tax year before connecting, because every booking and tenant query limits
-        /// itself to that calendar year. The connection opened here is not closed here, and the
-        /// first public read opens it again.
+        /// itself to that calendar year. The connection is only tried here and closed again; each
+        /// public read opens its own.
         /// </summary>
         public bool Init(int taxYear)
         {
             TaxYear = taxYear;
             
             InitDatabaseConnection();
+            bool isReady = IsDatabaseReady;
+            CloseDataProvider();
             
-            return IsDatabaseReady;
+            return isReady;
         }
         #region Public Methods
         /// <summary>
@@ -137,10 +139,9 @@ namespace DalraTo.DalraToImpl
 
                         //fetch the last tenant who stays in this flat 
                         object quickImmoLatestFlatRenterList = Activator.CreateInstance(_assemblyBO_Maindata.GetType("HV_BO_Maindata.FlatRenterList"));
-                        // This sets WngID on the flat list rather than on the tenant list, and the
-                        // tenant list's result is not read. The text shown comes from the flat's
+                        // The tenant list's result is not read. The text shown comes from the flat's
                         // own MieterMitDatum value.
-                        BaseObject.SetProperty(BaseObject.GetProperty(quickImmoFlatList, "WngID"), "Value", flat.Id);
+                        BaseObject.SetProperty(BaseObject.GetProperty(quickImmoLatestFlatRenterList, "WngID"), "Value", flat.Id);
                         BaseObject.SetProperty(BaseObject.GetProperty(quickImmoLatestFlatRenterList, "MZvon"), "Value", building.NK_AZvon);
                         BaseObject.SetProperty(BaseObject.GetProperty(quickImmoLatestFlatRenterList, "MZbis"), "Value", building.NK_AZbis);
 
@@ -229,12 +230,13 @@ namespace DalraTo.DalraToImpl
                     // get its display text.
                     int entryIndex = (int)typeEtage.GetMethod("IndexOf", new Type[] { typeof(string) }).Invoke(quickImmoFloorList, new object[] { flat.Floor });
 
-                    var quickImmoEtageItem = typeEtage.GetProperty("Item").GetValue(quickImmoFloorList, new object[] { entryIndex });
+                    var quickImmoEtageItem = entryIndex < 0 ? null : typeEtage.GetProperty("Item").GetValue(quickImmoFloorList, new object[] { entryIndex });
 
-                    var quickImmoItemDescription = BaseObject.GetProperty(quickImmoEtageItem, "Bezeichnung").ToString();
+                    var quickImmoItemDescription = quickImmoEtageItem == null ? null : BaseObject.GetProperty(quickImmoEtageItem, "Bezeichnung").ToString();
 
                     // The mapping matches the exact German floor labels. Any other label,
-                    // including a different spelling or spacing, falls to Floor.Others.
+                    // including a different spelling or spacing, or a floor missing from the list,
+                    // falls to Floor.Others.
                     switch (quickImmoItemDescription)
                     {
                         case "EG rechts":
@@ -305,8 +307,8 @@ namespace DalraTo.DalraToImpl
                     BaseObject.SetProperty(quickImmoExpensesList, "IgnoreStornos", true);
 
                     //Limit the search for the current year
-                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumVon"), "Value", DateTime.Parse("01.01." + TaxYear));
-                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumBis"), "Value", DateTime.Parse("31.12." + TaxYear));
+                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumVon"), "Value", new DateTime(TaxYear, 1, 1));
+                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumBis"), "Value", new DateTime(TaxYear, 12, 31));
 
                     BaseObject.InvokeMethod(quickImmoExpensesList, "LoadList");
 
@@ -375,8 +377,8 @@ namespace DalraTo.DalraToImpl
                     BaseObject.SetProperty(quickImmoExpensesList, "IgnoreStornos", true);
 
                     //Limit the search for the current year
-                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumVon"), "Value", DateTime.Parse("01.01." + TaxYear));
-                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumBis"), "Value", DateTime.Parse("31.12." + TaxYear));
+                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumVon"), "Value", new DateTime(TaxYear, 1, 1));
+                    BaseObject.SetProperty(BaseObject.GetProperty(quickImmoExpensesList, "BuchungsDatumBis"), "Value", new DateTime(TaxYear, 12, 31));
 
                     BaseObject.InvokeMethod(quickImmoExpensesList, "LoadList");
 
@@ -385,6 +387,9 @@ namespace DalraTo.DalraToImpl
                         // Each booking's account is looked up in the building's allocation-account
                         // list to find its external number, which is compared with kontoNumber.
                         int entryIndex = (int)typeUnrKonto.GetMethod("IndexOf", new Type[] { typeof(string) }).Invoke(quickImmoUnrKontoList, new object[] { BaseObject.GetProperty(bookingExpense, "Konto").ToString() });
+                        // A booking on an account that is not one of the building's does not count.
+                        if (entryIndex < 0)
+                            continue;
                         var quickUnkoItem = typeUnrKonto.GetProperty("Item").GetValue(quickImmoUnrKontoList, new object[] { entryIndex });
                         var quickImmoItemUnkoExtern = BaseObject.GetProperty(quickUnkoItem, "UnrExtern").ToString();
 
@@ -439,8 +444,8 @@ namespace DalraTo.DalraToImpl
                 BaseObject.SetProperty(quickImmoRevenueList,"EinnahmeArt",Enum.Parse(flatCostsType,type));
 
                 //Limit the search for the current year
-                BaseObject.SetProperty(BaseObject.GetProperty(quickImmoRevenueList, "BuchungsDatumVon"), "Value", DateTime.Parse("01.01." + TaxYear));
-                BaseObject.SetProperty(BaseObject.GetProperty(quickImmoRevenueList, "BuchungsDatumBis"), "Value", DateTime.Parse("31.12." + TaxYear));
+                BaseObject.SetProperty(BaseObject.GetProperty(quickImmoRevenueList, "BuchungsDatumVon"), "Value", new DateTime(TaxYear, 1, 1));
+                BaseObject.SetProperty(BaseObject.GetProperty(quickImmoRevenueList, "BuchungsDatumBis"), "Value", new DateTime(TaxYear, 12, 31));
 
                 BaseObject.InvokeMethod(quickImmoRevenueList, "LoadList");
 
@@ -462,8 +467,8 @@ namespace DalraTo.DalraToImpl
         {
             var quickImmoFlatRenterList = Activator.CreateInstance(_assemblyBO_Maindata.GetType("HV_BO_Maindata.FlatRenterList"));
             BaseObject.SetProperty(BaseObject.GetProperty(quickImmoFlatRenterList, "WngID"), "Value", flatId);
-            BaseObject.SetProperty(BaseObject.GetProperty(quickImmoFlatRenterList, "MZvon"), "Value", DateTime.Parse("01.01." + TaxYear));
-            BaseObject.SetProperty(BaseObject.GetProperty(quickImmoFlatRenterList, "MZbis"), "Value", DateTime.Parse("31.12." + TaxYear));
+            BaseObject.SetProperty(BaseObject.GetProperty(quickImmoFlatRenterList, "MZvon"), "Value", new DateTime(TaxYear, 1, 1));
+            BaseObject.SetProperty(BaseObject.GetProperty(quickImmoFlatRenterList, "MZbis"), "Value", new DateTime(TaxYear, 12, 31));
 
             BaseObject.InvokeMethod(quickImmoFlatRenterList, "LoadList");
 
@@ -477,8 +482,8 @@ namespace DalraTo.DalraToImpl
         }
         
         /// <summary>
-        /// Starts out not ready and becomes ready only once the libraries and types have loaded.
-        /// Callers test IsDatabaseReady before querying.
+        /// Starts out not ready and becomes ready only once the libraries and types have loaded
+        /// and the provider is initialised. Callers test IsDatabaseReady before querying.
         /// </summary>
         private void InitDatabaseConnection()
         {
@@ -500,14 +505,13 @@ namespace DalraTo.DalraToImpl
 
                     //create the path for the accessdb-file
                     var pathToQuickImmoHausverwaltung = Path.Combine(InstallationPath, "QIHausverwaltung.hvd");
-                    // This is set before the provider is initialised. If that step throws, the
-                    // flag stays true, so CloseDataProvider still tries to close.
-                    IsDatabaseReady = true;
 
                     //and initialize the database connection
                     var blGlobal = _assemblyBLGlobal.GetType("HV_BL.blGlobal");
                     var globalObject = blGlobal.GetMethod("GetObject").Invoke(null, null);
                     globalObject.GetType().GetMethod("InitDataProvider").Invoke(globalObject, new object[] { pathToQuickImmoHausverwaltung, null, null });
+                    // Set only once the provider is initialised, so a failure leaves the flag false.
+                    IsDatabaseReady = true;
                 }
                 catch (Exception ex)
                 {

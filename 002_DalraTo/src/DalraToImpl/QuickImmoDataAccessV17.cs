@@ -98,9 +98,10 @@ namespace DalraTo.DalraToImpl
             // renter query below builds its date range from it.
             TaxYear = taxYear;
             InitDatabaseConnection();
-            // The connection opened here stays open, since Init does not call CloseDataProvider.
-            // The next public call opens it again anyway.
-            return IsDatabaseReady;
+            // The connection is only tried here and closed again; each public call opens its own.
+            bool isReady = IsDatabaseReady;
+            this.CloseDataProvider();
+            return isReady;
         }
 
         /// <summary>
@@ -200,7 +201,7 @@ namespace DalraTo.DalraToImpl
                         Type typeFlatRenterList = _assemblyBO_Maindata.GetType("BoMaindata.FlatRenterList");
                         object flatRenterList = Activator.CreateInstance(typeFlatRenterList);
 
-                       idObj = BaseObject.GetProperty(flatList, "WngId");
+                       idObj = BaseObject.GetProperty(flatRenterList, "WngId");
                         BaseObject.SetProperty(idObj, "Value", flat.Id);
 
                         // The renter query is limited to the building's NK_AZvon to NK_AZbis
@@ -320,11 +321,11 @@ namespace DalraTo.DalraToImpl
                     // floor entry back through the Item indexer.
                     int index = (int)method.Invoke(etageList, paramObjects);
                     PropertyInfo pro = typeEtageList.GetProperty("Item");
-                    object floorObj = pro.GetValue(etageList, new object[] { index });
+                    object floorObj = index < 0 ? null : pro.GetValue(etageList, new object[] { index });
 
-                    // Only these exact floor names are mapped. Any other spelling or floor becomes
-                    // Floor.Others, and the match is case-sensitive.
-                    switch (floorObj.GetProperty("Bezeichnung").ToString())
+                    // Only these exact floor names are mapped. Any other spelling or floor, or a
+                    // floor missing from the list, becomes Floor.Others; the match is case-sensitive.
+                    switch (floorObj == null ? null : floorObj.GetProperty("Bezeichnung").ToString())
                     {
                         case "EG rechts":
                         case "EG links":
@@ -405,13 +406,10 @@ namespace DalraTo.DalraToImpl
                     bookingList.SetProperty("IgnoreStornos", true);
 
                     object dateFromObj = bookingList.GetProperty("BuchungsDatumVon");
-                    // DateTime.Parse uses the current culture, so these strings need a day-first
-                    // culture. For example, "31.12.2023" parses as 31 December under German
-                    // settings, but it throws under a month-first culture.
-                    dateFromObj.SetProperty("Value", DateTime.Parse("01.01." + TaxYear));
+                    dateFromObj.SetProperty("Value", new DateTime(TaxYear, 1, 1));
 
                     object dateToObj = bookingList.GetProperty("BuchungsDatumBis");
-                    dateToObj.SetProperty("Value", DateTime.Parse("31.12." + TaxYear));
+                    dateToObj.SetProperty("Value", new DateTime(TaxYear, 12, 31));
 
                     bookingList.InvokeMethod("LoadList");
                     ret = new List<BuildingServiceInfo>();
@@ -498,10 +496,10 @@ namespace DalraTo.DalraToImpl
                     bookingList.SetProperty("IgnoreStornos", true);
 
                     object dateFromObj = bookingList.GetProperty("BuchungsDatumVon");
-                    dateFromObj.SetProperty("Value", DateTime.Parse("01.01." + TaxYear));
+                    dateFromObj.SetProperty("Value", new DateTime(TaxYear, 1, 1));
 
                     object dateToObj = bookingList.GetProperty("BuchungsDatumBis");
-                    dateToObj.SetProperty("Value", DateTime.Parse("31.12." + TaxYear));
+                    dateToObj.SetProperty("Value", new DateTime(TaxYear, 12, 31));
 
                     bookingList.InvokeMethod("LoadList");
 
@@ -511,8 +509,13 @@ namespace DalraTo.DalraToImpl
                         MethodInfo method = typeUmlagekontoList.GetMethod("IndexOf", types);
                         object[] paramObjects = { obj.GetProperty("Konto").ToString() };
                         // Each booking's Konto text is looked up in the allocation-account list to
-                        // find the external number of its account.
+                        // find the external number of its account; a booking on another account
+                        // does not count.
                         int index = (int)method.Invoke(umlageKontoList, paramObjects);
+                        if (index < 0)
+                        {
+                            continue;
+                        }
                         PropertyInfo pro = typeUmlagekontoList.GetProperty("Item");
                         object kontoObj = pro.GetValue(umlageKontoList, new object[] { index });
 
@@ -584,10 +587,10 @@ namespace DalraTo.DalraToImpl
                 bookingList.SetProperty("EinnahmeArt", Enum.Parse(typeEinnahmeArt, type));
 
                 object dateFromObj = bookingList.GetProperty("BuchungsDatumVon");
-                dateFromObj.SetProperty("Value", DateTime.Parse("01.01." + TaxYear));
+                dateFromObj.SetProperty("Value", new DateTime(TaxYear, 1, 1));
 
                 object dateToObj = bookingList.GetProperty("BuchungsDatumBis");
-                dateToObj.SetProperty("Value", DateTime.Parse("31.12." + TaxYear));
+                dateToObj.SetProperty("Value", new DateTime(TaxYear, 12, 31));
 
                 bookingList.InvokeMethod("LoadList");
 
@@ -616,10 +619,10 @@ namespace DalraTo.DalraToImpl
             BaseObject.SetProperty(idObj, "Value", flatId);
 
             object dateFromObj = BaseObject.GetProperty(flatRenterList, "MZvon");
-            BaseObject.SetProperty(dateFromObj, "Value", DateTime.Parse("01.01." + TaxYear));
+            BaseObject.SetProperty(dateFromObj, "Value", new DateTime(TaxYear, 1, 1));
 
             object dateToObj = BaseObject.GetProperty(flatRenterList, "MZbis");
-            BaseObject.SetProperty(dateToObj, "Value", DateTime.Parse("31.12." + TaxYear));
+            BaseObject.SetProperty(dateToObj, "Value", new DateTime(TaxYear, 12, 31));
 
             BaseObject.InvokeMethod(flatRenterList, "LoadList");
 
@@ -664,9 +667,6 @@ namespace DalraTo.DalraToImpl
                     // Set the file for the database
                     string filePath = Path.Combine(InstallationPath, "QIHausverwaltung.hvd");
 
-                    // The database is ready now.
-                    IsDatabaseReady = true;
-
                     // Open the database
                     Type blglobalType = _assemblyBLGlobal.GetType("BLGlobal.BlGlobal");
                     // GetObject is static, so it is invoked with a null target. The object it
@@ -680,11 +680,13 @@ namespace DalraTo.DalraToImpl
                     // arguments are null.
                     paramObjects = new object[] { filePath, null, null };
                     method.Invoke(blglobalObj, paramObjects);
+
+                    // The database is ready now.
+                    IsDatabaseReady = true;
                 }
                 catch (Exception)
                 {
-                    // Any load or open failure leaves IsDatabaseReady false unless it happens
-                    // after the flag was set above.
+                    // Any load or open failure leaves IsDatabaseReady false.
                     MessageBox.Show(Resources.QuickImmoNotIntalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }

@@ -21,6 +21,7 @@ namespace ElteVex.BELRINO
     {
         // Variablen zur Ausgleichung verschiedener Stockwerke
         private double arearent = 0.0;      // Wohnflaeche
+        private double parkingrent = 0.0;   // Garagenmiete des Gebaeudes
         /// <summary>
         /// Running living-area total for the current floor group. It restarts at the first flat of
         /// a new floor and is written as that group's Wohnflaeche.
@@ -42,8 +43,7 @@ namespace ElteVex.BELRINO
         private readonly IQuickImmoDataAccess _immoDAL;
         private readonly DMApi _dmApi;
         /// <summary>
-        /// Set once the user confirms an overwrite. It is never reset here, so every building after
-        /// the first confirmed one takes the overwrite branch in ImportFlat.
+        /// Set before each flat: true when the user confirmed the overwrite of the flat's building.
         /// </summary>
         private bool _overwrite;
         private string _buildingStorage;
@@ -129,6 +129,10 @@ namespace ElteVex.BELRINO
             {
                 flatinbuild = 0;
                 arearent = 0;
+                parkingrent = 0;
+                // A new building starts its floor count anew, even on the previous flat's floor.
+                stock = 1;
+                firstFlatInStock = true;
             }
 
             // The house type follows the running flat count in this building: 1 flat gives 2, 2
@@ -193,7 +197,7 @@ namespace ElteVex.BELRINO
 
                 if ((laufNr == 0) && (qiFlatInfo.RentCost != 0))
                 {
-                    _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.MietEinWohn", hausTypProperAppendix));
+                    laufNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.MietEinWohn", hausTypProperAppendix));
                 }
 
                 // Umlagen slots 1 and 2 are fixed targets in overwrite mode. Each branch below
@@ -269,9 +273,9 @@ namespace ElteVex.BELRINO
 
             }
 
-            // Rent is always written to the first rent child of the group, so later flats in the
-            // same group replace earlier rent values.
-            String flatContentNode = String.Format("{0}.MietEinWohn.MietEinWohn.{1}", hausTypProperAppendix, 1);
+            // Rent is written to the rent child appended for this flat, or in overwrite mode to the
+            // last existing one.
+            String flatContentNode = String.Format("{0}.MietEinWohn.MietEinWohn.{1}", hausTypProperAppendix, laufNr);
             if (firstFlatInStock == true)
             {
                 // The first flat of a floor resets the area sum, and later flats on that floor add
@@ -295,9 +299,9 @@ namespace ElteVex.BELRINO
             }
             if (qiFlatInfo.ParkingCost != 0)
             {
-                // Parking cost is stored once per building, so the last flat with a non-zero value
-                // wins.
-                _dmApi.SetNodeValue(String.Format("{0}.Miet.WMiet.Garage", buildingNode), DmDataType.convert(qiFlatInfo.ParkingCost.ToString(), DmDataType.Types.CURRENCY));
+                // Parking cost is stored once per building, as the sum over its flats.
+                parkingrent += qiFlatInfo.ParkingCost;
+                _dmApi.SetNodeValue(String.Format("{0}.Miet.WMiet.Garage", buildingNode), DmDataType.convert(parkingrent.ToString(), DmDataType.Types.CURRENCY));
             }
             // This area sum runs across all floors of the building and resets only when the
             // building changes.
@@ -360,6 +364,7 @@ namespace ElteVex.BELRINO
                 .ToList();
 
             Dictionary<string, string> buildingDMPath = new Dictionary<string, string>();
+            List<string> overwrittenBuildings = new List<string>();
 
             Int32 importCount = 0;
             foreach (ListEntry building in buildingsToImport)
@@ -385,7 +390,7 @@ namespace ElteVex.BELRINO
                     }
                     if (result == DialogResult.OK)
                     {
-                        _overwrite = true;
+                        overwrittenBuildings.Add(building.Id);
                     }
                 }
 
@@ -393,8 +398,12 @@ namespace ElteVex.BELRINO
                 // Add throws if the same building id shows up twice.
                 buildingDMPath.Add(building.Id, buildingNodePath);
 
-                // Import additional facility cost 
-                ImportBuildingServices(building.Id);
+                // Import additional facility cost, only for a new building: the case holds those of
+                // a building written over already.
+                if (rootNode == 0)
+                {
+                    ImportBuildingServices(building.Id);
+                }
 
                 // Only buildings actually written are counted. Cancelled ones are skipped by the
                 // continue above.
@@ -408,6 +417,7 @@ namespace ElteVex.BELRINO
 
                 if (flatInfo != null)
                 {
+                    _overwrite = overwrittenBuildings.Contains(flat.Parent.Id);
                     ImportFlat(flatInfo, buildingDMPath[flat.Parent.Id]);
                 }
             }
@@ -420,8 +430,8 @@ namespace ElteVex.BELRINO
         /// <param name="buildingId"></param>
         private void ImportBuildingServices(string buildingId)
         {
-            // Service entries are always appended under fixed household-cost tables, so importing
-            // twice duplicates them. Types other than 1, 2, 3 and 5 are ignored.
+            // Service entries are always appended under fixed household-cost tables, so ImportFlats
+            // calls this once per building. Types other than 1, 2, 3 and 5 are ignored.
             ReadOnlyCollection<BuildingServiceInfo> buildingServices = _immoDAL.GetBuildingServices(buildingId);
 
             if (buildingServices != null && buildingServices.Count > 0)

@@ -66,13 +66,16 @@ namespace ElteVex.Helper
         /// <returns>DatenZugriffspfad oder leere Zeichenkette wenn die Registrieung nicht den gewünschten Wert enthält.</returns>
         private static string GetDataBasePathFromRegistryKey(string regKey)
         {
-            // OpenSubKey returns null for a missing key; CheckDataBasePath handles that.
-            RegistryKey quickImmoKey = Registry.CurrentUser.OpenSubKey(regKey);
-            if (CheckDataBasePath(quickImmoKey))
+            // OpenSubKey returns null for a missing key; CheckDataBasePath handles that. The key
+            // is closed again on leaving.
+            using (RegistryKey quickImmoKey = Registry.CurrentUser.OpenSubKey(regKey))
             {
-                // The value is read again after the check; here it is known to be a non-empty
-                // string.
-                return quickImmoKey.GetValue("hkey5") as string;
+                if (CheckDataBasePath(quickImmoKey))
+                {
+                    // The value is read again after the check; here it is known to be a non-empty
+                    // string.
+                    return quickImmoKey.GetValue("hkey5") as string;
+                }
             }
 
             return String.Empty;

@@ -270,7 +270,7 @@ namespace QuickImmoStandIn
 
     /// <summary>
     /// Buchung;Id;GebId;Konto;Typ;Art;EinnahmeArt;Datum;Betrag;HndTyp;HndValue;Storno. Konto is the
-    /// tenancy for income and the allocation account for expenses.
+    /// tenancy for income and the allocation account (or another account) for expenses.
     /// </summary>
     public class BookingRecord : Record
     {
