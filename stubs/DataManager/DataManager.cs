@@ -1,4 +1,4 @@
-// Stand-in for the native data-manager engine that 004_LanriLin (LanriLin.DMDotNet) wraps; the
+// Stand-in for the native data-manager engine that LanriLin (LanriLin.DMDotNet) wraps; the
 // engine itself cannot be had here. It keeps a tax case as a tree of nodes addressed by paths such
 // as "/.Mann.Eink.EinkVV.EinkVV.1.Strasse", each with a DmDataType value and named metadata, reads
 // and writes it as a data file and runs import scripts of lines "path = expression". Native types

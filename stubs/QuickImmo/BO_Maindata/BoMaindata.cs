@@ -1,5 +1,5 @@
 // Stand-in for BO_Maindata.dll of the property-management program from 2017 on: the names that
-// 002_DalraTo's QuickImmoDataAccessV17 uses, over the shared records of Maindata.cs.
+// DalraTo's QuickImmoDataAccessV17 uses, over the shared records of Maindata.cs.
 using System;
 using QuickImmoStandIn;
 

@@ -1,5 +1,5 @@
 // Stand-in for BO_Maindata.dll of the property-management program before 2017: the names that
-// 002_DalraTo's QuickImmoDataAccess uses, over the shared records of Maindata.cs.
+// DalraTo's QuickImmoDataAccess uses, over the shared records of Maindata.cs.
 using System;
 using QuickImmoStandIn;
 

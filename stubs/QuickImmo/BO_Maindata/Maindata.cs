@@ -1,5 +1,5 @@
 // Stand-in for the property-management program's BO_Maindata.dll, which cannot be had here: the
-// records and lists that 002_DalraTo reaches by reflection, read from the stand-in's own data file
+// records and lists that DalraTo reaches by reflection, read from the stand-in's own data file
 // QIHausverwaltung.hvd. This file holds what both layouts share; HV_BO_Maindata.cs (before 2017)
 // and BoMaindata.cs (2017 on) give them their names.
 using System;
