@@ -325,7 +325,7 @@ namespace ElteVex
                     }
                     else
                     {
-                        MessageBox.Show(Properties.Resources.QuickImmoNotIntalled, Properties.Resources.TitleBarText,
+                        MessageBox.Show(Properties.Resources.QuickImmoNotInstalled, Properties.Resources.TitleBarText,
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
 

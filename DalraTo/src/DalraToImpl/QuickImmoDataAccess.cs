@@ -282,7 +282,7 @@ namespace DalraTo.DalraToImpl
 
         public ReadOnlyCollection<BuildingServiceInfo> GetBuildingServices(string buildingId)
         {
-            List<BuildingServiceInfo> quicklyHousingServices = null;
+            List<BuildingServiceInfo> buildingServices = null;
 
             InitDatabaseConnection();
 
@@ -312,7 +312,7 @@ namespace DalraTo.DalraToImpl
 
                     BaseObject.InvokeMethod(quickImmoExpensesList, "LoadList");
 
-                    quicklyHousingServices = new List<BuildingServiceInfo>(); 
+                    buildingServices = new List<BuildingServiceInfo>(); 
                     
                     foreach (var bookingExpense in (System.Collections.IEnumerable)quickImmoExpensesList)
                     {
@@ -322,7 +322,7 @@ namespace DalraTo.DalraToImpl
 
                         // Each booking gives its id, its service type and the HNDvalue amount, not
                         // the booking total.
-                        quicklyHousingServices.Add(new BuildingServiceInfo(
+                        buildingServices.Add(new BuildingServiceInfo(
                             (string)BaseObject.GetProperty(BaseObject.GetProperty(bookingExpense, "Id"), "Value"),
                             (int)BaseObject.GetProperty(BaseObject.GetProperty(bookingExpense, "HNDtyp"), "Value"),
                             (double)BaseObject.InvokeMethod(BaseObject.GetProperty(bookingExpense, "HNDvalue"), "ToDouble")));
@@ -336,7 +336,7 @@ namespace DalraTo.DalraToImpl
 
             CloseDataProvider();
 
-            return quicklyHousingServices == null ? null : quicklyHousingServices.AsReadOnly();
+            return buildingServices == null ? null : buildingServices.AsReadOnly();
         }
 
 
@@ -515,13 +515,13 @@ namespace DalraTo.DalraToImpl
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(Resources.QuickImmoNotIntalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(Resources.QuickImmoNotInstalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
             }
             else
             {
-                MessageBox.Show(Resources.QuickImmoNotIntalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Resources.QuickImmoNotInstalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -558,11 +558,11 @@ namespace DalraTo.DalraToImpl
             double cost = 0;
 
             // If there are no renter accounts, no query runs and the result is 0.
-            List<string> paidersKontoIds = GetRenters(flatId);
+            List<string> renterKontoIds = GetRenters(flatId);
 
             // One booking query runs per renter account, and the sums add up across all of them.
             // For example, 1200 from one renter plus 600 from a later renter give 1800.
-            foreach (string paiderKontoId in paidersKontoIds)
+            foreach (string renterKontoId in renterKontoIds)
             {
                 Type typeBookingList = _assemblyBO_Maindata.GetType("BoMaindata.BookingList");
                 object bookingList = Activator.CreateInstance(typeBookingList);
@@ -581,7 +581,7 @@ namespace DalraTo.DalraToImpl
                 bookingList.SetProperty("IgnoreStornos", true);
 
                 object kontoObj = bookingList.GetProperty("Konto");
-                kontoObj.SetProperty("Value", paiderKontoId);
+                kontoObj.SetProperty("Value", renterKontoId);
 
                 Type typeEinnahmeArt = _assemblyBO_Maindata.GetType("BoMaindata.EinnahmeArt");
                 bookingList.SetProperty("EinnahmeArt", Enum.Parse(typeEinnahmeArt, type));
@@ -604,10 +604,10 @@ namespace DalraTo.DalraToImpl
         }
 
         /// <summary>
-        /// Gets all paider kontos of a specified flat.
+        /// Gets all renter kontos of a specified flat.
         /// </summary>
         /// <param name="flatId">The ID of the flat.</param>
-        /// <returns>all paider kontos of a specified flat.</returns>
+        /// <returns>all renter kontos of a specified flat.</returns>
         private List<string> GetRenters(string flatId)
         {
             // Renters are those with a tenancy overlapping 1 January to 31 December of TaxYear, so
@@ -687,12 +687,12 @@ namespace DalraTo.DalraToImpl
                 catch (Exception)
                 {
                     // Any load or open failure leaves IsDatabaseReady false.
-                    MessageBox.Show(Resources.QuickImmoNotIntalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(Resources.QuickImmoNotInstalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             else
             {
-                MessageBox.Show(Resources.QuickImmoNotIntalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Resources.QuickImmoNotInstalled, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

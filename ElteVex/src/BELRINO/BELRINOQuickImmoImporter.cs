@@ -34,7 +34,7 @@ namespace ElteVex.BELRINO
         /// and arearent restart.
         /// </summary>
         private int lastbuilding = 0;
-        private int floorint = -1;          // Nummer des Stockwerks
+        private int lastfloor = -1;         // Nummer des Stockwerks
         private int laufNr = 0;             // Laufende Nummer für jede Wohnung innerhalb des Gebaeudes
         private int laufNrUml = 0;          // Laufende Nummer für jede Umlagenzahlung
         private int sonstlfNr = 0;          // Laufende Nummer für die Nebenkosten != Heizkosten
@@ -79,8 +79,8 @@ namespace ElteVex.BELRINO
             
             String currentImportNode = String.Format("{0}.{1}", _rootNode, lfdNr);
             
-            // Tags the node with the source building id. IsBuildingAlreadyImorted and GetRootnode
-            // find earlier imports by this tag.
+            // Tags the node with the source building id. IsBuildingAlreadyImported and
+            // GetBuildingIndex find earlier imports by this tag.
             _dmApi.SetMetaData(currentImportNode, Resources.MetaDataQuickImmoId, new DmDataType(qiBuildingInfo.Id));
             _dmApi.SetNodeValue(String.Format("{0}.Strasse", currentImportNode), new DmDataType(qiBuildingInfo.StreetName));
             _dmApi.SetNodeValue(String.Format("{0}.PLZ", currentImportNode), new DmDataType(qiBuildingInfo.ZipCode));
@@ -109,7 +109,7 @@ namespace ElteVex.BELRINO
             bool firstFlatInStock = false;
 
             Int32 floorinteger = (Int32)qiFlatInfo.Floor;
-            if (floorint != floorinteger)
+            if (lastfloor != floorinteger)
             {
                 // Floor numbers are compared with the previous flat's floor only. Flats of one
                 // floor that are not adjacent in the list start a new count at 1.
@@ -151,7 +151,7 @@ namespace ElteVex.BELRINO
                 _dmApi.SetNodeValue(String.Format("{0}.HausTypInd", buildingNode), new DmDataType(6L));
             }
 
-            floorint = floorinteger;
+            lastfloor = floorinteger;
             lastbuilding = lfdNr;
             // Maps floors to flat groups: 0 to 1, 1 to 2, 2 to 3 and 3 to 5. Any other floor keeps
             // group 0.
@@ -176,34 +176,34 @@ namespace ElteVex.BELRINO
                 flatInStockFlag = 1;
             }
 
-            String hausTypProperAppendix = String.Format("{0}.Miet.Wohnungen.{1}", buildingNode, hausTypeGroup);
+            String flatGroupNode = String.Format("{0}.Miet.Wohnungen.{1}", buildingNode, hausTypeGroup);
 
             // The running counter only moves for group 0 when the same group path repeats. The
             // value computed here is not read afterwards.
-            if (_buildingStorage == hausTypProperAppendix && hausTypeGroup == 0)
+            if (_buildingStorage == flatGroupNode && hausTypeGroup == 0)
             {
                 flatInStockFlag++;
             }
 
-            _buildingStorage = hausTypProperAppendix;
+            _buildingStorage = flatGroupNode;
 
 
             if (_overwrite == true)
             {
                 // In overwrite mode, existing rent and charge children are reused. New ones are
                 // appended only when none exist, so reimporting does not multiply entries.
-                laufNr = _dmApi.GetNodeChildrenCount(String.Format("{0}.MietEinWohn.MietEinWohn", hausTypProperAppendix));
-                laufNrUml = _dmApi.GetNodeChildrenCount(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                laufNr = _dmApi.GetNodeChildrenCount(String.Format("{0}.MietEinWohn.MietEinWohn", flatGroupNode));
+                laufNrUml = _dmApi.GetNodeChildrenCount(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
 
                 if ((laufNr == 0) && (qiFlatInfo.RentCost != 0))
                 {
-                    laufNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.MietEinWohn", hausTypProperAppendix));
+                    laufNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.MietEinWohn", flatGroupNode));
                 }
 
                 // Umlagen slots 1 and 2 are fixed targets in overwrite mode. Each branch below
                 // labels and fills them according to which of the two costs is non-zero.
-                String heatingCostXpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", hausTypProperAppendix, 1);
-                String additionalCostXpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", hausTypProperAppendix, 2);
+                String firstUmlageXpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", flatGroupNode, 1);
+                String secondUmlageXpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", flatGroupNode, 2);
                 if ((qiFlatInfo.AdditionalCost != 0) && (qiFlatInfo.HeatingCost != 0))
                 {
                     // Two appends bring a list with 0 or 1 children up to the two slots written
@@ -211,39 +211,39 @@ namespace ElteVex.BELRINO
                     // child gets 1.
                     if (laufNrUml < 2)
                     {
-                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
                     }
                     if (laufNrUml == 0)
                     {
-                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
                     }
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", firstUmlageXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", firstUmlageXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
 
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", additionalCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", additionalCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", secondUmlageXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", secondUmlageXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
                 if ((qiFlatInfo.HeatingCost == 0) && (qiFlatInfo.AdditionalCost != 0))
                 {
                     if (laufNrUml == 0)
                     {
-                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
                     }
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", firstUmlageXpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", firstUmlageXpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
 
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", additionalCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", additionalCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", secondUmlageXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", secondUmlageXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
 
                 if ((qiFlatInfo.HeatingCost != 0) && (qiFlatInfo.AdditionalCost == 0))
                 {
                     if (laufNrUml == 0)
                     {
-                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                        _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
                     }
-                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", heatingCostXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
-                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", heatingCostXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
+                    _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", firstUmlageXpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
+                    _dmApi.SetNodeValue(String.Format("{0}.Bezeich", firstUmlageXpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
 
             }
@@ -252,21 +252,21 @@ namespace ElteVex.BELRINO
                 // Without overwrite, each non-zero amount gets its own new child. Zero amounts
                 // create no node.
                 if (qiFlatInfo.RentCost != 0)
-                    laufNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.MietEinWohn", hausTypProperAppendix));
+                    laufNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.MietEinWohn", flatGroupNode));
                 if (qiFlatInfo.HeatingCost != 0)
                 {
-                    laufNrUml = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                    laufNrUml = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
 
-                    String xpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", hausTypProperAppendix, laufNrUml);
+                    String xpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", flatGroupNode, laufNrUml);
                     _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", xpath), DmDataType.convert(qiFlatInfo.HeatingCost.ToString(), DmDataType.Types.CURRENCY));
                     _dmApi.SetNodeValue(String.Format("{0}.Bezeich", xpath), DmDataType.convert("Zahlung Heizkosten", DmDataType.Types.STRING));
                 }
 
                 if (qiFlatInfo.AdditionalCost != 0)
                 {
-                    sonstlfNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", hausTypProperAppendix));
+                    sonstlfNr = _dmApi.AppendSubNode(String.Format("{0}.MietEinWohn.Umlagen", flatGroupNode));
 
-                    String xpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", hausTypProperAppendix, sonstlfNr);
+                    String xpath = String.Format("{0}.MietEinWohn.Umlagen.{1}", flatGroupNode, sonstlfNr);
                     _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", xpath), DmDataType.convert(qiFlatInfo.AdditionalCost.ToString(), DmDataType.Types.CURRENCY));
                     _dmApi.SetNodeValue(String.Format("{0}.Bezeich", xpath), DmDataType.convert("Zahlung Nebenkosten", DmDataType.Types.STRING));
                 }
@@ -275,7 +275,7 @@ namespace ElteVex.BELRINO
 
             // Rent is written to the rent child appended for this flat, or in overwrite mode to the
             // last existing one.
-            String flatContentNode = String.Format("{0}.MietEinWohn.MietEinWohn.{1}", hausTypProperAppendix, laufNr);
+            String flatContentNode = String.Format("{0}.MietEinWohn.MietEinWohn.{1}", flatGroupNode, laufNr);
             if (firstFlatInStock == true)
             {
                 // The first flat of a floor resets the area sum, and later flats on that floor add
@@ -287,11 +287,11 @@ namespace ElteVex.BELRINO
                 areacum += qiFlatInfo.Area;
             }
 
-            _dmApi.SetNodeValue(String.Format("{0}.Wohnflaeche", hausTypProperAppendix), DmDataType.convert(areacum.ToString(), DmDataType.Types.DOUBLE));
+            _dmApi.SetNodeValue(String.Format("{0}.Wohnflaeche", flatGroupNode), DmDataType.convert(areacum.ToString(), DmDataType.Types.DOUBLE));
 
 
             //Anzahl Flaechelement Wohnungen:
-            _dmApi.SetNodeValue(String.Format("{0}.Anzahl", hausTypProperAppendix), new DmDataType((long)stock));
+            _dmApi.SetNodeValue(String.Format("{0}.Anzahl", flatGroupNode), new DmDataType((long)stock));
             if (qiFlatInfo.RentCost != 0)
             {
                 _dmApi.SetNodeValue(String.Format("{0}.EinzelBetrag", flatContentNode), DmDataType.convert(qiFlatInfo.RentCost.ToString(), DmDataType.Types.CURRENCY));
@@ -316,7 +316,7 @@ namespace ElteVex.BELRINO
         /// Matches the stored id tag against each direct child of the root. A missing or non-string
         /// tag never matches.
         /// </summary>
-        private bool IsBuildingAlreadyImorted(string buildingID)
+        private bool IsBuildingAlreadyImported(string buildingID)
         {
             Int32 childrenCount = _dmApi.GetNodeChildrenCount(_rootNode);
             for (Int32 lfdNr = 1; lfdNr <= childrenCount; lfdNr++)
@@ -335,7 +335,7 @@ namespace ElteVex.BELRINO
         /// Returns the 1-based child index of the first node tagged with this id, or 0 when none
         /// matches. ImportBuilding reads 0 as "append new".
         /// </summary>
-        private Int32 GetRootnode(string buildingID)
+        private Int32 GetBuildingIndex(string buildingID)
         {
             Int32 childrenCount = _dmApi.GetNodeChildrenCount(_rootNode);
             for (Int32 lfdNr = 1; lfdNr <= childrenCount; lfdNr++)
@@ -371,17 +371,17 @@ namespace ElteVex.BELRINO
             {
                 BuildingInfo buildingInfo = _immoDAL.GetBuildingInformation(building.Id);
 
-                Int32 rootNode = 0;
+                Int32 buildingIndex = 0;
                 // The user is asked per building before its earlier import is written over. Cancel
                 // drops that building's flats from the caller's list so the flat loop skips them.
-                if (IsBuildingAlreadyImorted(building.Id) == true)
+                if (IsBuildingAlreadyImported(building.Id) == true)
                 {
                     var vvName = building.Name;
                     DialogResult result = MessageBox.Show(string.Format(Resources.AskOverride, vvName), 
                         Resources.TitleBarText, 
                         MessageBoxButtons.OKCancel,
                         MessageBoxIcon.Question);
-                    rootNode = GetRootnode(building.Id);
+                    buildingIndex = GetBuildingIndex(building.Id);
                     if (result == DialogResult.Cancel)
                     {
                         flatsToImport
@@ -394,13 +394,13 @@ namespace ElteVex.BELRINO
                     }
                 }
 
-                String buildingNodePath = ImportBuilding(buildingInfo, rootNode);
+                String buildingNodePath = ImportBuilding(buildingInfo, buildingIndex);
                 // Add throws if the same building id shows up twice.
                 buildingDMPath.Add(building.Id, buildingNodePath);
 
                 // Import additional facility cost, only for a new building: the case holds those of
                 // a building written over already.
-                if (rootNode == 0)
+                if (buildingIndex == 0)
                 {
                     ImportBuildingServices(building.Id);
                 }
