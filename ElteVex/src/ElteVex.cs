@@ -164,10 +164,9 @@ namespace ElteVex
             // Holds only the ticked flats; with nothing ticked an empty list is still passed to
             // the import.
             List<ListEntry> objListe = new List<ListEntry>();
-            foreach (var flat in listFlats.CheckedItems)
+            foreach (ListViewItem flat in listFlats.CheckedItems)
             {
-                ListEntry entry = (flat as ListViewItem).Tag as ListEntry;
-                objListe.Add(entry);
+                objListe.Add(flat.Tag as ListEntry);
             }
 
             BELRINO.BELRINOQuickImmoManager mgr = new BELRINO.BELRINOQuickImmoManager(this.TaxYear);

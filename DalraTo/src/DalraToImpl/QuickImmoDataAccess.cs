@@ -149,7 +149,7 @@ namespace DalraTo.DalraToImpl
 
                         // Replaces the description with the flat's tenant-with-date text, while
                         // Name keeps the flat description shown by ToString.
-                        description.Description = (string)BaseObject.GetProperty(quickImmoFlat, "MieterMitDatum"); ;
+                        description.Description = (string)BaseObject.GetProperty(quickImmoFlat, "MieterMitDatum");
 
                         flatList.Add(description);
                     }
@@ -224,7 +224,7 @@ namespace DalraTo.DalraToImpl
                     var quickImmoFloorList = Activator.CreateInstance(typeEtage);
 
                     //Lies alle Stockwerk-Datensätze ein
-                    typeEtage.GetMethod("LoadList", new Type[0]).Invoke(quickImmoFloorList, null);
+                    typeEtage.GetMethod("LoadList", Type.EmptyTypes).Invoke(quickImmoFloorList, null);
 
                     // The flat stores its floor as a key that is looked up in the floor list to
                     // get its display text.
@@ -421,7 +421,7 @@ namespace DalraTo.DalraToImpl
         /// </summary>
         private double GetFlatCost(string buildingId, string flatId, string type)
         {
-            var cost = 0.0; ;
+            var cost = 0.0;
 
             // This needs an open session and the loaded assembly, so it is called only from inside
             // GetFlatInformation.

@@ -311,7 +311,7 @@ namespace DalraTo.DalraToImpl
                     object etageList = Activator.CreateInstance(typeEtageList);
                     // The parameterless LoadList overload is asked for by an empty type array,
                     // which makes the reflection lookup exact.
-                    MethodInfo method = typeEtageList.GetMethod("LoadList", new Type[0]);
+                    MethodInfo method = typeEtageList.GetMethod("LoadList", Type.EmptyTypes);
                     method.Invoke(etageList, null);
 
                     Type[] types = { typeof(string) };

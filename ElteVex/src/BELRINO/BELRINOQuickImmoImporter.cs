@@ -85,8 +85,8 @@ namespace ElteVex.BELRINO
             _dmApi.SetNodeValue(String.Format("{0}.Strasse", currentImportNode), new DmDataType(qiBuildingInfo.StreetName));
             _dmApi.SetNodeValue(String.Format("{0}.PLZ", currentImportNode), new DmDataType(qiBuildingInfo.ZipCode));
             _dmApi.SetNodeValue(String.Format("{0}.Ort", currentImportNode), new DmDataType(qiBuildingInfo.City));
-            Int32 region = 1; // Region Inland
-            _dmApi.SetNodeValue(String.Format("{0}.RegionInd", currentImportNode), new DmDataType((long)region));
+            Int64 region = 1; // Region Inland
+            _dmApi.SetNodeValue(String.Format("{0}.RegionInd", currentImportNode), new DmDataType(region));
             // The build year goes through a string conversion into an integer node.
             _dmApi.SetNodeValue(String.Format("{0}.AfA.JahrFertig", currentImportNode), DmDataType.convert(qiBuildingInfo.BuildYear.ToString(), DmDataType.Types.INT));
             
@@ -153,20 +153,20 @@ namespace ElteVex.BELRINO
 
             lastfloor = floorinteger;
             lastbuilding = lfdNr;
-            // Maps floors to flat groups: 0 to 1, 1 to 2, 2 to 3 and 3 to 5. Any other floor keeps
-            // group 0.
-            switch (floorinteger)
+            // Maps floors to flat groups: EG to 1, OG1 to 2, OG2 to 3 and Others to 5. Any other
+            // value keeps group 0.
+            switch (qiFlatInfo.Floor)
             {
-                case 0://--> "EG": //Erdgeschoss
+                case Floor.EG://--> "EG": //Erdgeschoss
                     hausTypeGroup = 1;
                     break;
-                case 1://--> "1OG": //1. Obergeschoss
+                case Floor.OG1://--> "1OG": //1. Obergeschoss
                     hausTypeGroup = 2;
                     break;
-                case 2://--> "2OG": //2. Obergeschoss
+                case Floor.OG2://--> "2OG": //2. Obergeschoss
                     hausTypeGroup = 3;
                     break;
-                case 3://--> "DG": //Dachgeschoss
+                case Floor.Others://--> "DG": //Dachgeschoss
                     hausTypeGroup = 5;
                     break;
             }
@@ -376,8 +376,7 @@ namespace ElteVex.BELRINO
                 // drops that building's flats from the caller's list so the flat loop skips them.
                 if (IsBuildingAlreadyImported(building.Id) == true)
                 {
-                    var vvName = building.Name;
-                    DialogResult result = MessageBox.Show(string.Format(Resources.AskOverride, vvName), 
+                    DialogResult result = MessageBox.Show(string.Format(Resources.AskOverride, building.Name), 
                         Resources.TitleBarText, 
                         MessageBoxButtons.OKCancel,
                         MessageBoxIcon.Question);

@@ -24,37 +24,25 @@ namespace LanriLin.DMDotNet
         /// </summary>
         public DmDataType GetNodeValue(string nodeName)
         {
-            long nodeHandle = 0;
-            NodeTypes nodeType = new NodeTypes();
-            return GetNodeValue(nodeName, out nodeHandle, out nodeType);
+            return GetNodeValue(nodeName, out _, out _);
         }
         public bool SetNodeValue(string nodeName, DmDataType val)
         {
-            long nodeHandle = 0;
-            return SetNodeValue(nodeName, val, out nodeHandle);
+            return SetNodeValue(nodeName, val, out _);
         }
         public bool SetMetaData(string nodeName, string metaName, DmDataType val)
         {
-            long nodeHandle = 0;
-            return SetMetaData(nodeName, metaName, val, out nodeHandle);
+            return SetMetaData(nodeName, metaName, val, out _);
         }
         /// <summary>
         /// Duplicate names in the list throw on Add, since each name becomes a dictionary key.
         /// </summary>
         public Dictionary<string, DmDataType> GetNodeValues(List<string> nodeNames)
         {
-            string nodeName;
-            NodeTypes nodeType;
-            DmDataType val;
-            long nodeHandle;
             Dictionary<string, DmDataType> ret = new Dictionary<string,DmDataType>();
-            foreach (string nn in nodeNames)
+            foreach (string nodeName in nodeNames)
             {
-                nodeName = nn;
-                // Reset before each lookup so a previous node's type never carries over.
-                nodeType = NodeTypes.None;
-                val = this.GetNodeValue(nodeName, out nodeHandle, out nodeType);
-                ret.Add(nodeName, val);
+                ret.Add(nodeName, this.GetNodeValue(nodeName));
             }
             return ret;
         }
@@ -75,14 +63,12 @@ namespace LanriLin.DMDotNet
         /// </summary>
         public long GetNodeHandle(string nodeName)
         {
-	        long nodeHandle;
 	        Node n = getNode(nodeName);
 	        if (n == null)
 	        {
 		        return 0;
 	        }
-	        nodeHandle = n.ToInt64();
-            return nodeHandle;
+            return n.ToInt64();
         }
         /// <summary>
         /// The month is cast to ushort, so negative or oversized values wrap rather than fail.
@@ -101,14 +87,7 @@ namespace LanriLin.DMDotNet
         /// </summary>
         public bool CalculateModelChunk()
         {
-	        int dumpLog;
-
-	        if (DataManagerAPI.Instance().getSchemaContext(m_pDM).getDumpLog() == 0)
-		        dumpLog = 0;
-	        else
-		        dumpLog = 1;
-
-	        return dumpLog!=0;
+	        return DataManagerAPI.Instance().getSchemaContext(m_pDM).getDumpLog() != 0;
         }
         /// <summary>
         /// An unknown node counts as not clean rather than raising an error.
