@@ -46,7 +46,7 @@ namespace ElteVex.BELRINO
         /// Set before each flat: true when the user confirmed the overwrite of the flat's building.
         /// </summary>
         private bool _overwrite;
-        private string _buildingStorage;
+        private string _lastFlatGroupNode;
 
         /// <summary>
         /// Sets the tax year on the data access object before any import, so all later reads come
@@ -180,12 +180,12 @@ namespace ElteVex.BELRINO
 
             // The running counter only moves for group 0 when the same group path repeats. The
             // value computed here is not read afterwards.
-            if (_buildingStorage == flatGroupNode && hausTypeGroup == 0)
+            if (_lastFlatGroupNode == flatGroupNode && hausTypeGroup == 0)
             {
                 flatInStockFlag++;
             }
 
-            _buildingStorage = flatGroupNode;
+            _lastFlatGroupNode = flatGroupNode;
 
 
             if (_overwrite == true)
